@@ -6,6 +6,9 @@ public class AuthorityController : NetworkBehaviour
     [SyncVar]
     public bool pointerTargetFree = true;
 
+    // the object this client last asked authority on, given back by TellPointerFree
+    private GameObject requestedObject;
+
     // Use this for initialization
     private void Start()
     {
@@ -25,6 +28,7 @@ public class AuthorityController : NetworkBehaviour
             return;
         }
 
+        requestedObject = obj;
         if( pointerTargetFree )
         {
             NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
@@ -39,6 +43,20 @@ public class AuthorityController : NetworkBehaviour
             Debug.LogError( "ABORT ABORT this is not a local player" );
             return;
         }
+
+        CmdRemoveAuth( requestedObject.GetComponent<NetworkIdentity>().netId );
+    }
+
+    [Command]
+    public void CmdRemoveAuth( NetworkInstanceId objectId )
+    {
+        GameObject go = NetworkServer.FindLocalObject( objectId );
+        if( go == null )
+        {
+            return;
+        }
+
+        go.GetComponent<NetworkIdentity>().RemoveClientAuthority( connectionToClient );
     }
 
     [Command]

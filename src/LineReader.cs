@@ -4,6 +4,7 @@ using UnityEngine;
 
 public partial class LineReader : MonoBehaviour
 {
+    List<List<Vector3>> streamlines;
     List<List<int>> streamlineIndices;
     public LineMesh lmesh;
     private Dictionary<string, int> mapping;
@@ -30,6 +31,7 @@ public partial class LineReader : MonoBehaviour
     int nverts;
     public TextAsset linefile;
     public Texture2D colormapTex;
+    Color[] cmap;
     GameObject child;
 
     // Use this for initialization

@@ -7,6 +7,7 @@ public partial class RotationButtonBehaviour : MonoBehaviour
     public string direction;
 
     private bool butActive;
+    private Vector2 dirVector;
     
     void Start()
     {

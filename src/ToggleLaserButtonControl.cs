@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using UnityEngine.Networking.Types;
 using UnityEngine.UI;
 
 public class ToggleLaserButtonControl : MonoBehaviour

@@ -46,6 +46,7 @@ public partial class WorlController : MonoBehaviour {
     bool rotatingWithTouch = false;
     float touchStartRight;
     float touchStartUp;
+    Quaternion startTouchRotation;
 
     /// <summary>
     /// Starts worldIndex at 0 to match InitWorlds, which makes the first prefab the current world.

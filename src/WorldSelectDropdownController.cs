@@ -62,6 +62,7 @@ public class WorldSelectDropdownController : MonoBehaviour
         }
         dropdown.ClearOptions();
         AddDropDownWorlds();
+        AddNewWorldButton();
         // Options are cleared and rebuilt before selecting, so the selected index refers to the
         // fresh list.
         SetCurrentWorldSelected();
