@@ -252,11 +252,16 @@ namespace Example {
             return Prefab(UI("InfoText", null, typeof(Text)));
         }
 
-        static GameObject BuildEarth() {
-            GameObject earth = Node("Earth", null);
-            infotext info = earth.AddComponent<infotext>();
+        static GameObject World(string name, string infostr) {
+            GameObject world = Node(name, null);
+            infotext info = world.AddComponent<infotext>();
             info.textPrefab = BuildInfoText();
-            info.infostr = "Earth: the third planet, with its magnetosphere";
+            info.infostr = infostr;
+            return world;
+        }
+
+        static GameObject BuildEarth() {
+            GameObject earth = World("Earth", "Earth: the third planet, with its magnetosphere");
             Model("Surface", earth.transform);
             Model("Atmosphere", earth.transform);
             LineReader lines = Node("Magnetosphere", earth.transform).AddComponent<LineReader>();
@@ -268,10 +273,7 @@ namespace Example {
         }
 
         static GameObject BuildMars() {
-            GameObject mars = Node("Mars", null);
-            infotext info = mars.AddComponent<infotext>();
-            info.textPrefab = BuildInfoText();
-            info.infostr = "Mars: the fourth planet, with its moon Phobos";
+            GameObject mars = World("Mars", "Mars: the fourth planet, with its moon Phobos");
             Model("Surface", mars.transform);
             Model("Phobos", mars.transform).transform.localPosition = new Vector3(1.5f, 0, 0);
             return Prefab(mars);

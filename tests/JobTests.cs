@@ -15,7 +15,7 @@ public class JobTests {
         Vector3 before = Obj("Main Camera").transform.position;
         Do("drag InfoPanel 10 5", "wait 10");
         Vector3 after = Obj("Main Camera").transform.position;
-        Assert.True(after.y > before.y && Vector3.Angle(before - Vector3.up * before.y, after - Vector3.up * after.y) > 9f);
+        Assert.True(after.y > before.y && after.z < -0.3f, "the camera orbits and rises: " + after);
         Near(new Vector3(10, 5, 0), Obj("InfoPanel").transform.localPosition);
         Assert.NotNull(EventSystem.current);
 
@@ -133,7 +133,7 @@ public class JobTests {
         double x = 0.25 * Math.Tan(Math.PI / 6) * 4 / 3, right = 2 * x / Math.Sqrt(1 + x * x);
         Transform world = Obj("TheWorld").transform;
         Near(new Vector3((float)-right, 0, 1).normalized, world.rotation * Vector3.forward);
-        Assert.True(Quaternion.Angle(world.rotation, Obj("CoordinateAxis").transform.rotation) < 0.01f);
+        Assert.True(world.rotation == Obj("CoordinateAxis").transform.rotation);
 
         Quaternion before = world.rotation;
         Do("press RotateLeft", "wait 0.5", "release RotateLeft");

@@ -54,8 +54,6 @@ namespace UnityEngine {
         internal bool isPrefab;
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-        public override string name { get; set; }
-
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types) : this(name, types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform()) {
             Engine.roots.Add(this);
@@ -69,7 +67,6 @@ namespace UnityEngine {
 
         internal void Attach(Component c) { c.gameObject = this; components.Add(c); }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy {
             get {
@@ -161,7 +158,6 @@ namespace UnityEngine {
             Engine.Advance(co);
             return co;
         }
-        public void StopAllCoroutines() { coroutines.Clear(); }
     }
 
     public class Transform : Component, IEnumerable {
@@ -174,7 +170,7 @@ namespace UnityEngine {
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles => m_LocalRotation.eulerAngles;
 
         public Vector3 position {
             get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
@@ -184,7 +180,6 @@ namespace UnityEngine {
             get => m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
             set => m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
@@ -197,7 +192,6 @@ namespace UnityEngine {
         public int GetSiblingIndex() { return m_Parent == null ? Engine.roots.IndexOf(gameObject) : m_Parent.children.IndexOf(this); }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays) {
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;

@@ -67,7 +67,6 @@ namespace UnityEngine {
                 if (!instanced) { m_Mesh = m_Mesh ? new Mesh(m_Mesh) : new Mesh(); instanced = true; }
                 return m_Mesh;
             }
-            set => sharedMesh = value;
         }
     }
 
@@ -83,7 +82,6 @@ namespace UnityEngine {
                 if (!instanced) { m_Material = m_Material ? new Material(m_Material) : new Material(Shader.Find("Standard")); instanced = true; }
                 return m_Material;
             }
-            set => sharedMaterial = value;
         }
     }
 

@@ -19,7 +19,6 @@ namespace UnityEngine.Events {
 
         public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
         protected void AddDelegate(Delegate d, bool isPersistent) { (isPersistent ? persistent : runtime).Add(d); }
-        protected void RemoveDelegate(Delegate d) { runtime.Remove(d); }
         public void RemoveAllListeners() { runtime.Clear(); }
 
         protected void Call(params object[] args) {
@@ -41,13 +40,11 @@ namespace UnityEngine.Events {
 
     public class UnityEvent : UnityEventBase {
         public void AddListener(UnityAction call) { AddDelegate(call, false); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
         public void Invoke() { Call(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call, false); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void AddPersistentListener(UnityAction<T0> call) { AddDelegate(call, true); }
         public void Invoke(T0 arg0) { Call(arg0); }
     }

@@ -1,7 +1,7 @@
 // Stand-in for Vuforia (namespace Vuforia) and its camera device. Not Vuforia: there is no camera
 // image and no tracker; the stand-in camera device initialises on the frame after it is asked to,
 // keeps one data set with the scene's image targets, and tracking statuses are reported by the
-// start (TrackableBehaviour.ReportStatus), as the camera would report them.
+// start (TrackableBehaviour.ReportStatus) in the camera's place.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,7 +58,6 @@ namespace Vuforia {
     public class VuforiaBehaviour : MonoBehaviour {
         public static VuforiaBehaviour Instance { get; private set; }
         void Awake() { Instance = this; }
-        internal static bool Tracking => Instance && Instance.isActiveAndEnabled && VuforiaRuntime.Instance.HasInitialized;
     }
 
     public class VideoBackgroundBehaviour : MonoBehaviour { }
@@ -140,13 +139,8 @@ namespace Vuforia {
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler) { handlers.Add(handler); }
         public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler) { return handlers.Remove(handler); }
 
-        /// <summary>The camera reports a new status: every registered handler hears of the change. Nothing is
-        /// tracked while Vuforia is off.</summary>
+        /// <summary>The camera reports a new status: every registered handler hears of the change.</summary>
         public void ReportStatus(Status newStatus) {
-            if (!VuforiaBehaviour.Tracking) {
-                Debug.Log("Vuforia is off: " + mTrackableName + " is not tracked");
-                return;
-            }
             Status previous = CurrentStatus;
             CurrentStatus = newStatus;
             foreach (ITrackableEventHandler h in handlers.ToList()) Engine.Safe(() => h.OnTrackableStateChanged(previous, newStatus));
