@@ -16,6 +16,7 @@ public static class FileChooser {
             Console.WriteLine("File chooser: no ." + extension + " file at " + path);
             return;
         }
+        Console.WriteLine("File chooser: chose " + path);
         onChosen(path);
     }
 }

@@ -189,7 +189,6 @@ namespace UnityEngine {
 
         // ---- Instantiate and the serializer ----
         internal static T Clone<T>(T original, Transform parent) where T : Object {
-            if (!(original is GameObject) && !(original is Component)) return (T)CloneAsset(original);
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(source, map);
@@ -216,13 +215,6 @@ namespace UnityEngine {
                 GameObject childCopy = CloneTree(child.gameObject, map);
                 childCopy.transform.SetParent(t, false);
             }
-            return copy;
-        }
-
-        static Object CloneAsset(Object original) {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, copy, new Dictionary<Object, Object>());
-            copy.name = original.name;
             return copy;
         }
 
