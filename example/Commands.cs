@@ -21,23 +21,8 @@ namespace Example {
             Engine.Step();
         }
 
-        /// <summary>A scene object by name or by a path "Parent/Child", shown or not; the first in scene order.</summary>
-        public static GameObject Find(string path) {
-            return Engine.SceneRoots.SelectMany(Tree).FirstOrDefault(g => Matches(g.transform, path.Split('/')));
-        }
-
-        static bool Matches(Transform t, string[] parts) {
-            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent) {
-                if (t == null || t.name != parts[i]) return false;
-            }
-            return true;
-        }
-
-        static IEnumerable<GameObject> Tree(GameObject go) {
-            yield return go;
-            for (int i = 0; i < go.transform.childCount; i++)
-                foreach (GameObject g in Tree(go.transform.GetChild(i).gameObject)) yield return g;
-        }
+        /// <summary>A scene object by name or by a path "Parent/Child", shown or not.</summary>
+        public static GameObject Find(string path) { return Engine.Find(path, true); }
 
         static float F(string s) { return float.Parse(s, C); }
 
@@ -51,7 +36,7 @@ namespace Example {
                 if (target == null) { Console.WriteLine("No object " + w[1]); return; }
                 if (w[0] != "show" && w[0] != "track" && !target.activeInHierarchy) { Console.WriteLine(w[1] + " is not shown"); return; }
             }
-            var data = new PointerEventData { position = Input.mousePosition };
+            var data = new PointerEventData();
             switch (w[0]) {
                 case "click":
                     PointerDown(target, data);

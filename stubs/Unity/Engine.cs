@@ -100,7 +100,12 @@ namespace UnityEngine {
             return ActiveObjects().SelectMany(g => g.Live.OfType<MonoBehaviour>()).ToList();
         }
 
-        internal static bool PathMatches(GameObject go, string path) {
+        /// <summary>A scene object by name or by a path "Parent/Child", the first in scene order.</summary>
+        public static GameObject Find(string path, bool includeInactive) {
+            return roots.ToList().SelectMany(Tree).FirstOrDefault(g => (includeInactive || g.activeInHierarchy) && PathMatches(g, path));
+        }
+
+        static bool PathMatches(GameObject go, string path) {
             string[] parts = path.Split('/');
             Transform t = go.transform;
             for (int i = parts.Length - 1; i >= 0; i--, t = t.parent) {

@@ -111,7 +111,7 @@ namespace UnityEngine {
         }
 
         public static GameObject Find(string name) {
-            return Engine.ActiveObjects().FirstOrDefault(g => Engine.PathMatches(g, name));
+            return Engine.Find(name, false);
         }
         public static GameObject FindGameObjectWithTag(string tag) {
             return Engine.ActiveObjects().FirstOrDefault(g => g.tag == tag);

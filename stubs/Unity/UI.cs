@@ -56,7 +56,6 @@ namespace UnityEngine.EventSystems {
     public class BaseEventData { }
 
     public class PointerEventData : BaseEventData {
-        public Vector2 position;
         public Vector2 delta;
     }
 
