@@ -1,4 +1,4 @@
-// The typed commands: each line is a user's input on the device, followed by one frame; `show`
+// The typed commands: each line is a user's input on the device, taken inside one frame; `show`
 // prints what the screen would show.
 using System;
 using System.Collections.Generic;
@@ -15,10 +15,14 @@ namespace Example {
     public static class Commands {
         static readonly CultureInfo C = CultureInfo.InvariantCulture;
 
-        /// <summary>Runs one command line, then one frame.</summary>
+        /// <summary>Runs one command line inside one frame, as Unity dispatches input; `wait` and `show` run before it.</summary>
         public static void Do(string line) {
-            Engine.Safe(() => Run(line));
-            Engine.Step();
+            string command = line.Trim().Split(' ')[0];
+            if (command == "wait" || command == "show") {
+                Engine.Safe(() => Run(line));
+                Engine.Step();
+            }
+            else Engine.Step(() => Run(line));
         }
 
         /// <summary>A scene object by name or by a path "Parent/Child", shown or not.</summary>

@@ -1,4 +1,4 @@
-// The start: the lobby shows; typed commands, one a line from standard input, each followed by one
+// The start: the lobby shows; typed commands, one a line from standard input, each taken inside one
 // frame; the end of input ends the program.
 using System;
 

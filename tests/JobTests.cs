@@ -104,8 +104,8 @@ public class JobTests {
 
     [Fact]
     public void Job05_HideAndShowPartsAndLoadAMissingOne() {
-        Lesson();
-        Do("set Toggles/VisibilityToggle(Clone) off");
+        Lobby();
+        Do("click SingleButton", "set Toggles/VisibilityToggle(Clone) off");
         Assert.False(Shown("TheWorld/Earth/Surface"));
         Do("set Toggles/VisibilityToggle(Clone) on");
         Assert.True(Shown("TheWorld/Earth/Surface"));

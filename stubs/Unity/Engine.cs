@@ -57,14 +57,16 @@ namespace UnityEngine {
             Safe(loaded);
         }
 
-        /// <summary>Runs one frame: SyncVar hooks, Start, Update, coroutines, then the frame's destroys.</summary>
-        public static void Step() {
+        /// <summary>Runs one frame: SyncVar hooks, Start, the user's input, Update, coroutines, then the frame's destroys.</summary>
+        public static void Step(Action input = null) {
             inFrame = true;
             Time.Advance(frameTime);
             Networking.NetworkBehaviour.CheckSyncVars(ActiveObjects());
-            foreach (MonoBehaviour mb in Behaviours()) {
-                if (mb.live && !mb.started) { mb.started = true; Send(mb, "Start"); }
+            // A script made by another's Start starts in the same frame, before any input or Update.
+            for (List<MonoBehaviour> fresh; (fresh = Behaviours().Where(mb => mb.live && !mb.started).ToList()).Count > 0;) {
+                foreach (MonoBehaviour mb in fresh) if (mb.live && !mb.started) { mb.started = true; Send(mb, "Start"); }
             }
+            Safe(input);
             foreach (MonoBehaviour mb in Behaviours()) if (mb.live && mb.started) Send(mb, "Update");
             foreach (MonoBehaviour mb in Behaviours()) {
                 foreach (Coroutine co in mb.coroutines.ToList()) {
