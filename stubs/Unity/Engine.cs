@@ -144,12 +144,15 @@ namespace UnityEngine {
             foreach (GameObject g in Tree(go).ToList()) {
                 foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList()) {
                     if (nowActive && g.activeInHierarchy) Awaken(mb);
-                    else if (!nowActive) {
-                        mb.coroutines.Clear();
-                        if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
-                    }
+                    else if (!nowActive) Deactivate(mb);
                 }
             }
+        }
+
+        /// <summary>Its object leaves the scene or is deactivated: the coroutines stop, then OnDisable.</summary>
+        static void Deactivate(MonoBehaviour mb) {
+            mb.coroutines.Clear();
+            if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
         }
 
         // ---- coroutines ----
@@ -173,10 +176,7 @@ namespace UnityEngine {
             if (obj.destroyed) return;
             if (obj is GameObject go) {
                 List<GameObject> tree = Tree(go).ToList();
-                foreach (GameObject g in tree) foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList()) {
-                    mb.coroutines.Clear();
-                    if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
-                }
+                foreach (GameObject g in tree) foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList()) Deactivate(mb);
                 foreach (GameObject g in tree) foreach (MonoBehaviour mb in g.Live.OfType<MonoBehaviour>().ToList()) {
                     if (mb.awoken) Send(mb, "OnDestroy");
                 }
@@ -185,8 +185,7 @@ namespace UnityEngine {
                 foreach (GameObject g in tree) { foreach (Component c in g.components) c.destroyed = true; g.destroyed = true; }
             } else if (obj is Component c) {
                 if (c is MonoBehaviour mb) {
-                    mb.coroutines.Clear();
-                    if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
+                    Deactivate(mb);
                     if (mb.awoken) Send(mb, "OnDestroy");
                 }
                 c.gameObject.components.Remove(c);

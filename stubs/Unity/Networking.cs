@@ -26,10 +26,7 @@ namespace UnityEngine.Networking {
         public override string ToString() { return Value.ToString(); }
     }
 
-    public class NetworkConnection {
-        public int connectionId;
-        public NetworkConnection(int connectionId) { this.connectionId = connectionId; }
-    }
+    public class NetworkConnection { }
 
     public class NetworkIdentity : MonoBehaviour {
         public bool localPlayerAuthority;
@@ -119,7 +116,7 @@ namespace UnityEngine.Networking {
 
         internal static void StartHost() {
             active = true;
-            localConnection = new NetworkConnection(0);
+            localConnection = new NetworkConnection();
         }
 
         internal static void Spawn(NetworkIdentity id) {

@@ -68,14 +68,9 @@ namespace Vuforia {
         internal static CameraDevice instance;
         public static CameraDevice Instance { get { StandIn.Hook(); return instance ??= new CameraDevice(); } }
         public enum FocusMode { FOCUS_MODE_NORMAL, FOCUS_MODE_TRIGGERAUTO, FOCUS_MODE_CONTINUOUSAUTO, FOCUS_MODE_INFINITY, FOCUS_MODE_MACRO }
-        public FocusMode focusMode { get; private set; }
 
         /// <summary>The stand-in camera device takes any focus mode once Vuforia has initialised.</summary>
-        public bool SetFocusMode(FocusMode mode) {
-            if (!VuforiaRuntime.Instance.HasInitialized) return false;
-            focusMode = mode;
-            return true;
-        }
+        public bool SetFocusMode(FocusMode mode) { return VuforiaRuntime.Instance.HasInitialized; }
     }
 
     public class Tracker { }
