@@ -15,12 +15,17 @@ namespace Example {
     public static class Commands {
         static readonly CultureInfo C = CultureInfo.InvariantCulture;
 
-        /// <summary>Runs one command line inside one frame, as Unity dispatches input; `wait` and `show` run before it.</summary>
+        /// <summary>Runs one command line inside one frame, as Unity dispatches input; `wait` runs before it,
+        /// `show` after it, as the screen shows the whole frame.</summary>
         public static void Do(string line) {
             string command = line.Trim().Split(' ')[0];
-            if (command == "wait" || command == "show") {
+            if (command == "wait") {
                 Engine.Safe(() => Run(line));
                 Engine.Step();
+            }
+            else if (command == "show") {
+                Engine.Step();
+                Engine.Safe(() => Run(line));
             }
             else Engine.Step(() => Run(line));
         }
