@@ -78,7 +78,7 @@ public class AuthorityController : NetworkBehaviour
         NetworkIdentity requester = GetComponent<NetworkIdentity>();
         NetworkConnection otherOwner = id.clientAuthorityOwner;
 
-        if( otherOwner == requester.clientAuthorityOwner )
+        if( otherOwner == requester.connectionToClient )
         {
             Debug.Log( "Same" );
             return;

@@ -40,7 +40,10 @@ public class ControlBackgroundTransparency : MonoBehaviour
         {
             Debug.LogWarning( "alphamaterial is null" );
             OnVuforiaStarted();
-            return;
+            if( alphaMaterial == null )
+            {
+                return;
+            }
         }
 
         if( newValue < 0f || newValue > 1 )

@@ -98,8 +98,8 @@ public class LineMesh : MonoBehaviour
 
         mr.sharedMaterial = baseSharedMat;
         // Chunk size keeps every index within the default 16-bit index range. For example, 150000
-        // vertices give children of 65536, 65536 and 18928.
-        int maxVerts = 65536; // 256 * 256
+        // vertices give children of 65535, 65535 and 18930.
+        int maxVerts = 65535; // 256 * 256 - 1
         if (vertices.Count <= maxVerts)
         {
             indices = new List<int>(); 
@@ -159,7 +159,7 @@ public class LineMesh : MonoBehaviour
     /// </summary>
     public void UpdateMesh(List<Vector3> vertices, List<int> indices, List<Color> colors)
     {
-        int maxVerts = 65536; // 256 * 256
+        int maxVerts = 65535; // 256 * 256 - 1
         if (vertices.Count <= maxVerts)
         {
             indices = new List<int>();

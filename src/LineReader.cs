@@ -1,5 +1,6 @@
 using System; 
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public partial class LineReader : MonoBehaviour
@@ -102,10 +103,10 @@ public partial class LineReader : MonoBehaviour
         {
             elems = lines[i].Trim(whitspaceChars).Split(new char[] { ',' });
 
-            float x = (float.Parse(elems[mapping["Points:0"]]))/scale;
+            float x = (float.Parse(elems[mapping["Points:0"]], CultureInfo.InvariantCulture))/scale;
             // The y axis is negated. All coordinates are divided by scale.
-            float y = -(float.Parse(elems[mapping["Points:1"]]))/scale;
-            float z = (float.Parse(elems[mapping["Points:2"]]))/scale;
+            float y = -(float.Parse(elems[mapping["Points:1"]], CultureInfo.InvariantCulture))/scale;
+            float z = (float.Parse(elems[mapping["Points:2"]], CultureInfo.InvariantCulture))/scale;
 
             Vector3 currentVert = new Vector3(x, y, z);
 
@@ -130,12 +131,12 @@ public partial class LineReader : MonoBehaviour
             // Three keys give the vector magnitude, e.g. (3,4,0) gives 5. Any other count uses
             // only the first key.
             if(colorfieldkey.Length == 3) {
-                double vx = double.Parse(elems[mapping[colorfieldkey[0]]]);
-                double vy = double.Parse(elems[mapping[colorfieldkey[1]]]);
-                double vz = double.Parse(elems[mapping[colorfieldkey[2]]]);
+                double vx = double.Parse(elems[mapping[colorfieldkey[0]]], CultureInfo.InvariantCulture);
+                double vy = double.Parse(elems[mapping[colorfieldkey[1]]], CultureInfo.InvariantCulture);
+                double vz = double.Parse(elems[mapping[colorfieldkey[2]]], CultureInfo.InvariantCulture);
                 colornum = Math.Sqrt(vx*vx + vy*vy + vz*vz);
             } else {
-                colornum = double.Parse(elems[mapping[colorfieldkey[0]]]);
+                colornum = double.Parse(elems[mapping[colorfieldkey[0]]], CultureInfo.InvariantCulture);
             }
 
             double cv = colornum;

@@ -31,6 +31,9 @@ public class NotificationPanel : MonoBehaviour
 
     void OnDestroy()
     {
-        notificationManager.OnActivePanelQuit();
+        if (notificationManager != null)
+        {
+            notificationManager.OnActivePanelQuit();
+        }
     }
 }

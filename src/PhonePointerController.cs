@@ -100,7 +100,10 @@ public class PhonePointerController : NetworkBehaviour
     public void ToggleLaser()
     {
         showLaserPointer = !showLaserPointer;
-        line.enabled = showLaserPointer;
+        if (line != null)
+        {
+            line.enabled = showLaserPointer;
+        }
     }
 
     private IEnumerator DrawLaserRay()

@@ -133,8 +133,11 @@ public class SwitchVuforiaOnOff : MonoBehaviour {
 	private void UpdateVuforiaOnLabel()
 	{
 		String infoText = "AR on";
-		if(!mainCamera.GetComponent<VuforiaBehaviour>().enabled)
+		VuforiaBehaviour vuforiaBehaviour = mainCamera.GetComponent<VuforiaBehaviour>();
+		if(vuforiaBehaviour == null || !vuforiaBehaviour.enabled)
 			infoText = "AR off";
+		if(!mainCamera.GetComponent<LessonCameraControl>().VuforiaPOSSIBLE)
+			infoText = "AR not possible";
 
 		if(InfoLbl != null)
 			InfoLbl.GetComponent<Text>().text = infoText;

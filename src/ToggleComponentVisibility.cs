@@ -61,7 +61,7 @@ public class ToggleComponentVisibility : MonoBehaviour
         }
         else
         {
-            vc.ToggleVisibility( toggle.isOn, true );
+            vc.ToggleVisibility( GetComponent<Toggle>().isOn, true );
         }
     }
 }

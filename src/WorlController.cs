@@ -384,7 +384,7 @@ public partial class WorlController : MonoBehaviour {
         
         if (vis == null) {
             Debug.LogWarning("Visibility controller null on: " + worldComp.name);
-            vis = gameObject.AddComponent<VisibilityController>();
+            vis = worldComp.AddComponent<VisibilityController>();
         }
 
         vis.ToggleVisibility(visibility, false);
@@ -506,7 +506,7 @@ public partial class WorlController : MonoBehaviour {
                     // get where the first touch hit to compare to
                 } else {
                     // stop touching the ui
-                    if (EventSystem.current.IsPointerOverGameObject()) { rotatingWithTouch = false; yield return new WaitForSeconds(time); }
+                    if (EventSystem.current.IsPointerOverGameObject()) { rotatingWithTouch = false; yield return new WaitForSeconds(time); continue; }
 
                     // current touch position
                     Ray mouseRay = Camera.main.ScreenPointToRay(Input.mousePosition);
@@ -538,9 +538,9 @@ public partial class WorlController : MonoBehaviour {
         float singleInterpTime = updateDelay / interpolationNumber;
 
         for(int i = 0; i < interpolationNumber; ++i) {
-            // The time fraction grows over 0.2, 0.4 … 1.0 and is multiplied by rotSpeed (3), so
-            // the Lerp goes past end up to 3×.
-            this.transform.localRotation = Quaternion.LerpUnclamped(start, end, (((i + 1) * singleInterpTime) / updateDelay) * rotSpeed);
+            // The time fraction grows over 0.2, 0.4 … 1.0 and is multiplied by rotSpeed (3), capped
+            // at 1, so the rotation reaches end early and stays there.
+            this.transform.localRotation = Quaternion.LerpUnclamped(start, end, Mathf.Min((((i + 1) * singleInterpTime) / updateDelay) * rotSpeed, 1f));
             yield return new WaitForSecondsRealtime(singleInterpTime);
         }
     }

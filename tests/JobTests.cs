@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -141,6 +142,10 @@ public class JobTests {
         Assert.InRange((held * Quaternion.Inverse(before)).eulerAngles.y, 10f, 90f);
         Do("wait 0.5");
         Assert.Equal(held, world.rotation);
+
+        // a drag over the UI turns nothing
+        Do("mouse 400 300 down", "press ARInfo", "mouse 500 300", "release ARInfo", "mouse 500 300 up");
+        Assert.Equal(held, world.rotation);
     }
 
     [Fact]
@@ -263,7 +268,10 @@ public class JobTests {
 
     [Fact]
     public void Job14_StreamlinesFromTheCsv() {
-        Lesson();
+        // on a device whose locale writes a decimal comma
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Lesson(); } finally { CultureInfo.CurrentCulture = before; }
         Mesh mesh = Get<MeshFilter>("Magnetosphere").sharedMesh;
         Vector3[] v = mesh.vertices;
         Assert.Equal(14, v.Length);

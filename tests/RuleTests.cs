@@ -40,12 +40,12 @@ public class RuleTests {
     }
 
     [Fact]
-    public void LineReaderSplitsOver65536VerticesIntoChildMeshes() {
+    public void LineReaderSplitsOver65535VerticesIntoChildMeshes() {
         var rows = new StringBuilder();
         for (int i = 0; i < 70000; i++) rows.Append(i).Append(",0,0,0,1,0,0\n");
         LineMesh lines = Streamlines(rows.ToString(), false).GetComponent<LineMesh>();
-        Assert.Equal(new[] { 65536, 4465 }, lines.children.Select(c => c.GetComponent<MeshFilter>().sharedMesh.vertexCount));
-        Assert.Equal(4465, lines.children[1].GetComponent<MeshFilter>().sharedMesh.colors.Length);
+        Assert.Equal(new[] { 65535, 4466 }, lines.children.Select(c => c.GetComponent<MeshFilter>().sharedMesh.vertexCount));
+        Assert.Equal(4466, lines.children[1].GetComponent<MeshFilter>().sharedMesh.colors.Length);
         Assert.Same(lines.transform, lines.children[1].transform.parent);
     }
 
@@ -117,6 +117,7 @@ public class RuleTests {
         Assert.Equal("AR not possible", Text("ARLabel"));
         Assert.Null(TrackerManager.Instance.GetTracker<ObjectTracker>());
         Do("click AR");
+        Assert.Equal("AR not possible", Text("ARInfo"));
         Assert.Equal("ImageTarget", Obj("TheWorld").transform.parent.name);
         Assert.True(Get<VuforiaBehaviour>("Main Camera").enabled);
 

@@ -154,7 +154,7 @@ namespace UnityEngine.Networking {
             GameObject player = Instantiate(playerPrefab);
             var pid = player.GetComponent<NetworkIdentity>();
             pid.isLocalPlayer = true;
-            pid.connectionToClient = pid.clientAuthorityOwner = NetworkServer.localConnection;
+            pid.connectionToClient = NetworkServer.localConnection;
             NetworkServer.Spawn(pid);
         }
     }

@@ -29,7 +29,7 @@ namespace UnityEngine {
             bounds = other.bounds;
         }
 
-        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
+        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set { if (!TooLarge(value.Length)) m_Vertices = (Vector3[])value.Clone(); } }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])value.Clone(); }
         public int[] triangles {
@@ -39,7 +39,13 @@ namespace UnityEngine {
         public int vertexCount => m_Vertices.Length;
         public int[] GetIndices(int submesh) { return (int[])m_Indices.Clone(); }
 
-        public void SetVertices(List<Vector3> inVertices) { m_Vertices = inVertices.ToArray(); }
+        public void SetVertices(List<Vector3> inVertices) { if (!TooLarge(inVertices.Count)) m_Vertices = inVertices.ToArray(); }
+        /// <summary>The default 16-bit index format holds at most 65535 vertices; more are refused.</summary>
+        bool TooLarge(int count) {
+            if (count <= 65535) return false;
+            Debug.LogError("Mesh " + name + ": " + count + " vertices are more than a 16-bit index format holds");
+            return true;
+        }
         public void SetNormals(List<Vector3> inNormals) { m_Normals = inNormals.ToArray(); }
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
         public void SetIndices(int[] indices, MeshTopology topology, int submesh) {
