@@ -70,31 +70,11 @@ namespace UnityEngine {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) {
-            t = Mathf.Clamp01(t);
-            float la = a.magnitude, lb = b.magnitude;
-            if (la < 1e-5f || lb < 1e-5f) return Lerp(a, b, t);
-            Vector3 na = a / la, nb = b / lb;
-            float d = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-            if (d > 1f - 1e-6f) return Lerp(a, b, t);
-            Vector3 perp = nb - na * d;
-            if (perp.sqrMagnitude < 1e-12f) {
-                // Opposite directions: turn through any perpendicular.
-                perp = Cross(na, right);
-                if (perp.sqrMagnitude < 1e-6f) perp = Cross(na, up);
-            }
-            perp = perp.normalized;
-            float theta = MathF.Acos(d) * t;
-            Vector3 dir = na * MathF.Cos(theta) + perp * MathF.Sin(theta);
-            return dir * (la + (lb - la) * t);
-        }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
