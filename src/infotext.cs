@@ -13,10 +13,6 @@ public class infotext : MonoBehaviour {
 
     GameObject strholder;
 
-    public infotext()
-    {
-    }
-
     // Use this for initialization
     void Awake () {
         // Only logs here; CreateText looks the target up again on each enable.

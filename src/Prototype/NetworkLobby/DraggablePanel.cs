@@ -9,10 +9,6 @@ namespace Prototype.NetworkLobby
         MonoBehaviour,
         IDragHandler
     {
-        public DraggablePanel()
-        {
-        }
-
         public void OnDrag(PointerEventData eventData)
         {
             // Applies the pointer delta in screen pixels directly as a transform offset.

@@ -5,10 +5,6 @@ namespace Prototype.NetworkLobby
 {
     public class EventSystemChecker : MonoBehaviour
     {
-        public EventSystemChecker()
-        {
-        }
-
         void Awake()
         {
             // Adds an input system only when the scene has none.

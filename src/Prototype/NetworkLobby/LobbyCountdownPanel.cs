@@ -9,9 +9,5 @@ namespace Prototype.NetworkLobby
     public class LobbyCountdownPanel : MonoBehaviour
     {
         public Text UIText;
-
-        public LobbyCountdownPanel()
-        {
-        }
     }
 }

@@ -7,10 +7,6 @@ namespace Prototype.NetworkLobby
 
     public abstract class LobbyHook : MonoBehaviour
     {
-        protected LobbyHook()
-        {
-        }
-
         /// <summary>
         /// Does nothing by default. Override it to copy lobby-player state onto the game-player for
         /// each player.

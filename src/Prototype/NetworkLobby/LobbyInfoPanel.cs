@@ -10,10 +10,6 @@ namespace Prototype.NetworkLobby
         public Text buttonText;
         public Button singleButton;
 
-        public LobbyInfoPanel()
-        {
-        }
-
         public void Display(string info, string buttonInfo, UnityAction buttonClbk)
         {
             infoText.text = info;
