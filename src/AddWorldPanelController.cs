@@ -40,7 +40,7 @@ public class AddWorldPanelController : MonoBehaviour
         }
 
         //instantiate children and add to container
-        GameObject newWorld = Instantiate( worldToBeAddedPrefab, container.transform ) as GameObject;
+        GameObject newWorld = Instantiate( worldToBeAddedPrefab, container.transform );
         //setup the text this component will hold
         newWorld.transform.GetChild( 1 ).GetComponent<Text>().text = path;
 

@@ -30,7 +30,7 @@ public class ControlContent : MonoBehaviour
         }
 
         //instantiate children and add to container
-        GameObject newComp = Instantiate( compPrefab ) as GameObject;
+        GameObject newComp = Instantiate( compPrefab );
         newComp.transform.SetParent( transform, false );
 
         //set the target and call init

@@ -116,7 +116,7 @@ public class PointerTargetNetworkTransform : NetworkBehaviour {
         for (int i = 0; i < numOfInterpolations; i++)
         {
             // Two steps land at fractions 0.5 and 1.0, 0.075 s apart, ending exactly on newPos.
-            transform.localPosition = Vector3.Lerp(prevPos, newPos, Mathf.Min(((i+1) * 1f / numOfInterpolations), 1f));
+            transform.localPosition = Vector3.Lerp(prevPos, newPos, Mathf.Min((i + 1) / numOfInterpolations, 1f));
             yield return new WaitForSeconds(waitTime / numOfInterpolations);
         }
     }

@@ -34,7 +34,7 @@ public class infotext : MonoBehaviour {
         }
         // Each enable creates a fresh text object, and disable destroys it. textPrefab needs a
         // Text component.
-        strholder = Instantiate(textPrefab) as GameObject;
+        strholder = Instantiate(textPrefab);
         Text textComp = strholder.GetComponent<Text>();
         textComp.text = infostr;
         strholder.transform.SetParent(textTarget.transform, false);
