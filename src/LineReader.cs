@@ -139,14 +139,12 @@ public partial class LineReader : MonoBehaviour
                 colornum = double.Parse(elems[mapping[colorfieldkey[0]]], CultureInfo.InvariantCulture);
             }
 
-            double cv = colornum;
-
             if(!useCmapBoundsFromFile) {
-                if (cv < cBounds[0]) { cBounds[0] = cv; } 
-                if (cv > cBounds[1]) { cBounds[1] = cv; }
+                if (colornum < cBounds[0]) { cBounds[0] = colornum; } 
+                if (colornum > cBounds[1]) { cBounds[1] = colornum; }
             } 
 
-            colorData.Add(cv);
+            colorData.Add(colornum);
 
             // The first point of a line takes its direction from the previous line's last point or
             // the NaN placeholder.

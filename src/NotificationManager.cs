@@ -116,9 +116,7 @@ public class NotificationManager : MonoBehaviour
             return;
         }
 
-        GameObject
-            panel = Instantiate(panelPrefab, transform);
-        activeNotificationPanel = panel;
+        activeNotificationPanel = Instantiate(panelPrefab, transform);
         var notificationPanel = activeNotificationPanel.GetComponent<NotificationPanel>();
 
 

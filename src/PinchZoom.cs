@@ -41,8 +41,7 @@ public class PinchZoom : MonoBehaviour
             float zoomDifference = -(oldSpan - currentSpan);
 
             // get the current size of the world
-            Vector3 currentScale;
-            currentScale = gameObject.transform.parent.localScale;
+            Vector3 currentScale = gameObject.transform.parent.localScale;
             // Half the span change times zoomSpeed is added; 40 pixels apart at 0.01 grows scale
             // by 0.2 on each axis.
             currentScale += new Vector3(1f, 1f, 1f) * zoomDifference * zoomSpeed * 0.5f;

@@ -118,7 +118,6 @@ public class SwitchVuforiaOnOff : MonoBehaviour {
 			// centres it on the image.
 			theWorldObject.transform.parent = theTargetImage.transform;
 			theWorldObject.transform.localPosition = Vector3.zero;
-			Vector3 downCamVector = Camera.main.transform.position;
 		}		
 
 		mainCamera.GetComponent<VuforiaBehaviour>().enabled = true;
