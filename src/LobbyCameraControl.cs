@@ -28,7 +28,7 @@ public class LobbyCameraControl : MonoBehaviour
     {
         // One degree per second around the world Y axis, always about the origin rather than
         // target.
-        mainCamera.transform.RotateAround(Vector3.zero, new Vector3(0, 1, 0), Time.deltaTime * 1f);
+        mainCamera.transform.RotateAround(Vector3.zero, Vector3.up, Time.deltaTime * 1f);
         var newPos = mainCamera.transform.position + ((mainCamera.transform.up.normalized) * Time.deltaTime * 0.01f);
 
         // The drift is only applied while the camera stays farther than camMinDistance from the

@@ -44,7 +44,7 @@ public class PinchZoom : MonoBehaviour
             Vector3 currentScale = gameObject.transform.parent.localScale;
             // Half the span change times zoomSpeed is added; 40 pixels apart at 0.01 grows scale
             // by 0.2 on each axis.
-            currentScale += new Vector3(1f, 1f, 1f) * zoomDifference * zoomSpeed * 0.5f;
+            currentScale += Vector3.one * zoomDifference * zoomSpeed * 0.5f;
 
             currentScale = Vector3.Min(currentScale, Vector3.one * maxZoom);
             // Clamped per axis to the range minZoom to maxZoom.

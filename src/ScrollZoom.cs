@@ -21,7 +21,7 @@ public class ScrollZoom : MonoBehaviour {
 		if(Input.GetAxis("Mouse ScrollWheel") > 0f ) // forward
 		{
 			Vector3 parentScale = gameObject.transform.parent.localScale;
-			parentScale = parentScale + new Vector3(1f,1f,1f)*zoomSpeed;
+			parentScale = parentScale + Vector3.one*zoomSpeed;
 			parentScale = Vector3.Min(parentScale, Vector3.one * maxZoom);
 			parentScale = Vector3.Max(parentScale, Vector3.one * minZoom);
 
@@ -30,7 +30,7 @@ public class ScrollZoom : MonoBehaviour {
 		else if( Input.GetAxis("Mouse ScrollWheel") < 0f ) // backwards
 		{
 			Vector3 parentScale = gameObject.transform.parent.localScale;
-			parentScale = parentScale - new Vector3(1f,1f,1f)*zoomSpeed;
+			parentScale = parentScale - Vector3.one*zoomSpeed;
 			parentScale = Vector3.Min(parentScale, Vector3.one * maxZoom);
 			parentScale = Vector3.Max(parentScale, Vector3.one * minZoom);
 
