@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
-public partial class LineReader : MonoBehaviour
+public class LineReader : MonoBehaviour
 {
     List<List<Vector3>> streamlines;
     List<List<int>> streamlineIndices;

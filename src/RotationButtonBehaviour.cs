@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class RotationButtonBehaviour : MonoBehaviour
+public class RotationButtonBehaviour : MonoBehaviour
 {
 
     public GameObject theWorld;

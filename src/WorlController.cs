@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public partial class WorlController : MonoBehaviour {
+public class WorlController : MonoBehaviour {
 
 
     [Header("runtime flags")]
