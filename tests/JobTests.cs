@@ -8,10 +8,10 @@ using Vuforia;
 using Xunit;
 using static Play;
 
-/// <summary>One test a job of JOBS.md, through the start's scenes and commands.</summary>
+/// <summary>One test for each job the lesson does, through the start's scenes and commands.</summary>
 public class JobTests {
     [Fact]
-    public void Job01_LobbyOrbitsDragsAndStartsTheLesson() {
+    public void LobbyOrbitsDragsAndStartsTheLesson() {
         Lobby();
         Vector3 before = Obj("Main Camera").transform.position;
         Do("drag InfoPanel 10 5", "wait 10");
@@ -27,7 +27,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job02_LessonStartsWithEarthAndTheTeacher() {
+    public void LessonStartsWithEarthAndTheTeacher() {
         Lesson();
         Assert.True(Obj("TheWorld/Earth").activeSelf);
         Assert.False(Obj("TheWorld/Mars").activeSelf);
@@ -46,7 +46,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_SwitchWorldByButtonDropdownAndFromTheTeacher() {
+    public void SwitchWorldByButtonDropdownAndFromTheTeacher() {
         Lesson();
         Do("click NextWorld");
         Assert.True(Obj("TheWorld/Mars").activeSelf);
@@ -74,7 +74,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job04_AddWorldsFromColladaFiles() {
+    public void AddWorldsFromColladaFiles() {
         Lesson();
         Do("set WorldDropdown 2");
         Assert.True(Obj("AddWorldPanel").activeSelf);
@@ -104,7 +104,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job05_HideAndShowPartsAndLoadAMissingOne() {
+    public void HideAndShowPartsAndLoadAMissingOne() {
         Lobby();
         Do("click SingleButton", "set Toggles/VisibilityToggle(Clone) off");
         Assert.False(Shown("TheWorld/Earth/Surface"));
@@ -127,7 +127,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job06_RotateByDragAndButtons() {
+    public void RotateByDragAndButtons() {
         Lesson();
         Do("mouse 400 300 down", "mouse 500 300", "mouse 500 300 up");
         // the drag point's ray, 100 px right of the centre, as the camera's 60 degrees give it
@@ -149,7 +149,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_ScaleByPinchWheelAndSlider() {
+    public void ScaleByPinchWheelAndSlider() {
         Lesson();
         Do("touch 300 300 500 300", "touch 280 300 520 300", "touch end");
         Near(Vector3.one * 1.2f, Obj("TheWorld").transform.localScale);
@@ -161,7 +161,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job08_MoveTheWorldUnderThePointer() {
+    public void MoveTheWorldUnderThePointer() {
         Lesson();
         Do("click MoveWorld");
         Assert.Equal(0, Get<CanvasGroup>("ControlPanel").alpha);
@@ -179,7 +179,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job09_ForceViewReachesTheStudent() {
+    public void ForceViewReachesTheStudent() {
         Lesson();
         Transform world = Obj("TheWorld").transform;
         world.localScale = Vector3.one * 2;
@@ -194,7 +194,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job10_ArOnAndOffAndTracking() {
+    public void ArOnAndOffAndTracking() {
         Lesson();
         Do("set Toggles/VisibilityToggle(Clone) off", "click AR");
         Assert.Equal("AR on", Text("ARInfo"));
@@ -222,7 +222,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job11_ResizeImageTargetsThroughTheServer() {
+    public void ResizeImageTargetsThroughTheServer() {
         Lesson();
         Do("set OptionsToggle on", "set TargetSize 2", "set PointerTargetSize 0.5", "wait 0.1");
         Assert.Equal(2, Get<ImageTargetBehaviour>("ImageTarget").Width);
@@ -233,7 +233,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job12_MarkerPointerShownOnAllWhileHeld() {
+    public void MarkerPointerShownOnAllWhileHeld() {
         Lesson();
         Do("click AR", "track ImageTarget2 DETECTED");
         var id = Get<UnityEngine.Networking.NetworkIdentity>("ImageTarget2");
@@ -249,7 +249,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job13_PhonePointerAndLaser() {
+    public void PhonePointerAndLaser() {
         Lesson();
         Do("click AR", "click AR");
         Near(new Vector3(0, 3, 0), Player.transform.position);
@@ -267,7 +267,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job14_StreamlinesFromTheCsv() {
+    public void StreamlinesFromTheCsv() {
         // on a device whose locale writes a decimal comma
         CultureInfo before = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -284,7 +284,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job15_PanelsInfoAndStars() {
+    public void PanelsInfoAndStars() {
         Lesson();
         Do("set ControlModeToggle off");
         Assert.False(Obj("ControlPanel").activeSelf);
