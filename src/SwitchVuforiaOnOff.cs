@@ -22,12 +22,12 @@ public class SwitchVuforiaOnOff : MonoBehaviour {
 
 		mainCamera = Camera.main;
 
-		InfoLbl.GetComponent<Text>().text = "AR off";
+		InfoLbl.text = "AR off";
 		TeacherInfoLbl.text = "AR OFF";
 
 		if(!Camera.main.GetComponent<LessonCameraControl>().VuforiaPOSSIBLE)
 		{
-			InfoLbl.GetComponent<Text>().text = "AR not possible";
+			InfoLbl.text = "AR not possible";
 			TeacherInfoLbl.text = "AR not possible";
 		}
 	}
@@ -139,7 +139,7 @@ public class SwitchVuforiaOnOff : MonoBehaviour {
 			infoText = "AR not possible";
 
 		if(InfoLbl != null)
-			InfoLbl.GetComponent<Text>().text = infoText;
+			InfoLbl.text = infoText;
 
 		if(TeacherInfoLbl != null)
 			TeacherInfoLbl.text = infoText;
